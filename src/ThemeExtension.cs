@@ -3234,7 +3234,7 @@ namespace ETHotfix
             for (int i = 0; i < count; i++)
             {
                 // Each try is an independent roll against Rate. num counts the hits.
-                if (RandomX.I.Next(100) <= config.Rate)
+                if (RandomX.I.Next(100) < config.Rate)
                 {
                     num++;
                 }
@@ -3275,7 +3275,7 @@ namespace ETHotfix
             int num = 0;
             for (int i = 0; i < count; i++)
             {
-                if (RandomX.I.Next(100) <= config.Rate)
+                if (RandomX.I.Next(100) < config.Rate)
                 {
                     num++;
                 }
@@ -5256,7 +5256,7 @@ namespace ETHotfix
                         {
                             foreach (ThemeConfig item in category.Values)
                             {
-                                theme.ProgFragValue.Set(theme, item.Id, 0);
+                                theme.ProgFragValue.Set(theme, item.No, 0);
                             }
                         }
 
