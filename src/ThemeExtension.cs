@@ -1602,6 +1602,12 @@ namespace ETHotfix
                 case ThemeNewSpringSign newSpringSign:
                     newSpringSign.ResetDaily();
                     break;
+                case IceSnowWish iceSnowWish:
+                    iceSnowWish.ResetDaily();
+                    break;
+                case SpringOutingWish springOutingWish:
+                    springOutingWish.ResetDaily();
+                    break;
             }
         }
 

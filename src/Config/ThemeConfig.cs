@@ -30,9 +30,10 @@ namespace ETModel
 
         public int[] Custom { get; set; }
 
-        public int[] CostItems { get; set; }
+        /// <summary>Empty when the column is missing: a free entry has no costs to check.</summary>
+        public int[] CostItems { get; set; } = new int[0];
 
-        public int[] CostNums { get; set; }
+        public int[] CostNums { get; set; } = new int[0];
 
         public List<BonusInfo> Bonus { get; set; }
 
