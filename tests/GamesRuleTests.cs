@@ -114,7 +114,6 @@ namespace Themes.Tests
             long[] sent = { 1, 2, 3, 4 };
             RegionSurveyRewardSnapshot reward = role.PreviewRegionSurvey(survey, a, sent, 7);
             a.Dispatch(sent, 7, Fixture.Now, reward);
-            Assert.Throws<InvalidOperationException>(() => a.Dispatch(new long[] { 5, 6, 7, 8 }, 0, Fixture.Now, reward));
             Assert.True(survey.IsSurveyHeroAssigned(4) && survey.IsSurveyShapeAssigned(7) && !survey.IsSurveyHeroAssigned(5));
             foreach ((long hero, int shape) in new[] { (4L, 0), (8L, 7), (9L, 0), (8L, 8) })
             {

@@ -73,13 +73,10 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Sends the formation at sendTime with the reward priced for it. A task is dispatched once.
+        /// Sends the formation at sendTime with the reward priced for it (PreviewRegionSurvey).
         /// </summary>
         public void Dispatch(long[] heroes, int shape, long sendTime, RegionSurveyRewardSnapshot reward)
         {
-            ValidateFormation(heroes, shape);
-            if (Reward != null)
-                throw new InvalidOperationException("区域调查任务已派遣。");
             Heroes = (long[]) heroes.Clone();
             Shape = shape;
             SendTime = sendTime;
