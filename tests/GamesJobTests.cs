@@ -264,12 +264,14 @@ namespace Themes.Tests
             Assert.Same(ThemeWheelDrawConfigCategory.Instance, wheel.GetWheelDrawConfigCategory());
             Assert.Null(wheel.GetSelectedWheelConfig());
             wheel.SelectedRewardId = 2;
-            Assert.Equal((1, 2, 2), (wheel.GetSelectedRewardConfig().Group, wheel.GetSelectedWheelConfig().Cond2, wheel.GetBigRewardLimit(1)));
+            Assert.Equal((1, 2, 2, 1), (wheel.GetSelectedRewardConfig().Group, wheel.GetSelectedWheelConfig().Cond2, wheel.GetBigRewardLimit(1), wheel.GetBigRewardLimit(3)));
             Assert.Equal(2, wheel.AddBigRewardTimes(1, 2));
             Assert.Equal((2, true, false, false), (wheel.GetBigRewardTimes(1), wheel.IsBigRewardLimited(1), wheel.IsBigRewardLimited(2), wheel.IsBigRewardLimited(3)));
             Assert.True(wheel.HasSelectableBigReward());
             wheel.AddBigRewardTimes(2);
             wheel.AddBigRewardTimes(2);
+            Assert.True(wheel.HasSelectableBigReward());
+            wheel.AddBigRewardTimes(3);
             Assert.False(wheel.HasSelectableBigReward());
         }
     }

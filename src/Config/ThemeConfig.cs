@@ -95,7 +95,7 @@ namespace ETModel
 
         public int MaxLoops => groups.Count;
 
-        public ThemeConfig GetConfig(int group, int no)
+        public ThemeConfig GetConfig(int no, int group)
         {
             Dictionary<int, ThemeConfig> configs = GetConfigs(group);
             return configs != null && configs.TryGetValue(no, out ThemeConfig config) ? config : null;
@@ -103,7 +103,7 @@ namespace ETModel
 
         public ThemeConfig GetConfig(Theme theme, int no)
         {
-            return GetConfig(theme.GetLoopsType(), no);
+            return GetConfig(no, theme.GetLoopsType());
         }
 
         /// <summary>The theme's group by No (in No order), or null.</summary>
