@@ -166,6 +166,12 @@ namespace Themes.Tests
         {
             Role role = Fixture.NewRole();
             new Player(role);
+            // An event without a battle row logs and starts nothing.
+            VoidClashBattle none = Fixture.Add<VoidClashBattle>(role, 7171);
+            none.OnStart();
+            none.SaveVoidClashTeams();
+            Assert.Equal((0, false), (none.ShareProgValue, role.ExistTeam(TeamType.VoidClashRecommend)));
+
             VoidClashBattle vc = Fixture.Add<VoidClashBattle>(role, 7170);
             for (int wave = 0; wave < 3; wave++)
             {

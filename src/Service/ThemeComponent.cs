@@ -75,9 +75,12 @@ namespace ETModel
             return Get(themeId);
         }
 
+        /// <summary>
+        /// The event's rank handler: null unless the void-clash table has the event.
+        /// </summary>
         public IThemeRankHandler GetRankHandler(int themeId)
         {
-            return Get(themeId);
+            return Get(themeId) as Theme_VoidClashBattle;
         }
 
         /// <summary>
