@@ -99,7 +99,7 @@ namespace Themes.Tests
             ThemeTask theme = Fixture.Add<ThemeTask>(role, 2);
             role.AddThemeProg(2, 3);
             role.AddThemeProg(2, 4, 7);
-            Assert.Equal(new[] { 3, 3, 4 }, new[] { 1, 2, 3 }.Select(theme.GetTaskProg));
+            Assert.Equal(new[] { 3, 3, 4, 3 }, new[] { 1, 2, 3, 5 }.Select(theme.GetTaskProg));
             Assert.Equal(3, theme.GetInt("Kills"));
 
             theme.AddProgressValue(6);
@@ -157,8 +157,9 @@ namespace Themes.Tests
             Assert.Equal((2, 3), (theme.FirstUnBonusTask(), theme.TotalTaskBonused()));
             Assert.False(theme.IsTaskAllBonused());
             theme.SetTaskBonused(2);
+            theme.SetTaskBonused(5);
             Assert.Equal((-1, true), (theme.FirstUnBonusTask(), theme.IsTaskAllBonused()));
-            Assert.Equal(4, theme.GetTasks().Count);
+            Assert.Equal(5, theme.GetTasks().Count);
             Assert.Equal(new[] { 1, 2 }, theme.GetGroupTasks()[1].Select(t => t.Id));
             theme.ClearTaskBonused();
             Assert.Equal(1, theme.FirstUnBonusTask());

@@ -21,11 +21,14 @@ namespace ETModel
             if (tasks == null)
                 return;
 
+            // Tasks that share a counter (a DataKey, or a train TaskId) advance it once a call.
+            HashSet<(string, int)> counters = new HashSet<(string, int)>();
             foreach (ThemeTaskConfig task in tasks.Values)
             {
                 // Keyed as GetTaskProgValue reads it: train tasks by TaskId, the others by Id.
-                if (task.TaskArg == arg)
-                    theme.AddTaskProgress(theme is ThemeTrain ? task.TaskId : task.Id, value, task.Task);
+                int key = theme is ThemeTrain ? task.TaskId : task.Id;
+                if (task.TaskArg == arg && counters.Add(string.IsNullOrEmpty(task.Task.DataKey) ? (null, key) : (task.Task.DataKey, 0)))
+                    theme.AddTaskProgress(key, value, task.Task);
             }
         }
 
