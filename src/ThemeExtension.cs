@@ -5004,8 +5004,7 @@ namespace ETHotfix
                 {
                     Dictionary<int, ThemeHeroPrepareConfig> dictionary =
                         ThemeHeroPrepareConfigCategory.Instance.GetGroups(self);
-                    ThemeHeroPrepareConfig prepareConfig = dictionary[chapterConfig.No];
-                    if (prepareConfig != null)
+                    if (dictionary.TryGetValue(chapterConfig.No, out ThemeHeroPrepareConfig prepareConfig))
                     {
                         return prepareConfig.HolyItemLv;
                     }

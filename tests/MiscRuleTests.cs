@@ -32,6 +32,15 @@ namespace Themes.Tests
             Assert.Equal(0, ReturnSign(60, -9 * Day).StartupTime);
             Assert.Equal(0, ReturnSign(59, -10 * Day).StartupTime);
             Assert.Equal(0, ReturnSign(60, -10 * Day, Fixture.Now - 10 * Day).StartupTime);
+
+            // A return clears a shop's purchase counts, kept by entry No.
+            Role role = Fixture.NewRole(60);
+            role.Figure.LastOfflineTime = Fixture.Now - 10 * Day;
+            ThemeWelcomeBackShop shop = Fixture.Add<ThemeWelcomeBackShop>(role, 29);
+            shop.AddProgress(1, 2);
+            shop.AddProgress(2);
+            shop.OnStart();
+            Assert.Equal((0, 0), (shop.GetQuantity(1), shop.GetQuantity(2)));
         }
 
         [Fact]
