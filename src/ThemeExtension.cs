@@ -176,9 +176,7 @@ namespace ETHotfix
                 }
                 case IceSnowVip _:
                 {
-                    ThemeConfigCategory themeConfigCategory = self.GetConfig()?.GetCategory2<ThemeConfigCategory>()
-                                                              ?? null;
-                    ThemeConfigCategory configCategory = themeConfigCategory;
+                    ThemeConfigCategory configCategory = self.GetConfig()?.GetCategory2<ThemeConfigCategory>();
                     if (configCategory == null)
                     {
                         break;
@@ -225,9 +223,8 @@ namespace ETHotfix
                     backBase.OnDailyUpdateWelcomeBack();
                     break;
                 }
-                case ThemeNewSpringSign _:
+                case ThemeNewSpringSign sign:
                 {
-                    ThemeNewSpringSign sign = (ThemeNewSpringSign) self;
                     // Starts with three make-up sign-ins.
                     sign.Retroactive = 3;
 
@@ -241,12 +238,11 @@ namespace ETHotfix
 
                     break;
                 }
-                case SpringAppointment _:
+                case SpringAppointment springAppointment:
                 {
-                    SpringAppointment self1 = (SpringAppointment) self;
                     // Whole days since the start. The first day is 0.
-                    long passDay = (DateMgr.Game.Now - self1.StartTime) / DateMgr.DayTime;
-                    Dictionary<int, ThemeConfig> configs = self1.GetConfigs();
+                    long passDay = (DateMgr.Game.Now - springAppointment.StartTime) / DateMgr.DayTime;
+                    Dictionary<int, ThemeConfig> configs = springAppointment.GetConfigs();
 
                     foreach (var pair in configs)
                     {
@@ -258,7 +254,7 @@ namespace ETHotfix
                             continue;
 
                         SpringAppointmentConfig config = (SpringAppointmentConfig) pair.Value;
-                        List<ThemeTaskConfig> tasks = self1.GetTaskCategory().GetTasks(no);
+                        List<ThemeTaskConfig> tasks = springAppointment.GetTaskCategory().GetTasks(no);
                         // Catch-up progress for days missed before the event reached this role.
                         // AddProg is indexed by day passed; a day past the array, or a negative
                         // day, adds nothing. Example: AddProg {0,5,10} and passDay 2 gives 10.
@@ -268,7 +264,7 @@ namespace ETHotfix
                         {
                             // Each task's catch-up is capped at its own goal, so it can complete
                             // the task but never overfill it.
-                            self1.AddTaskProgress(task.Id, Math.Min(task.Cond, addProg), task.Task);
+                            springAppointment.AddTaskProgress(task.Id, Math.Min(task.Cond, addProg), task.Task);
                         }
                     }
 
@@ -1194,7 +1190,7 @@ namespace ETHotfix
 
         public static bool Balance(this MarketDisplay self, bool update = true)
         {
-            return ((ThemeAssign) self).Balance(self.GetProduct(), update);
+            return self.Balance(self.GetProduct(), update);
         }
 
         public static bool Balance(this ThemeAssign self, int product, bool update = true)
@@ -1573,8 +1569,7 @@ namespace ETHotfix
                     break;
                 case MarketDraw _:
                 {
-                    var category = self.GetCategory().Values;
-                    foreach (var config in category)
+                    foreach (var config in self.GetCategory().Values)
                     {
                         MarketDraw.ExchangeFlag.Set(self, config.No, 0);
                     }
@@ -2512,7 +2507,7 @@ namespace ETHotfix
                 if (bossId > 0)
                 {
                     // Waves 1 to 3 map to the three boss team types that follow VoidClashBoss.
-                    TeamType teamType = (TeamType) (TeamType.VoidClashBoss + wave - 1);
+                    TeamType teamType = TeamType.VoidClashBoss + wave - 1;
                     TeamEns team = role.GetTeam(teamType);
                     if (team != null)
                     {
@@ -2574,7 +2569,7 @@ namespace ETHotfix
                 if (teamData == null || teamData.Count <= 0)
                     continue;
 
-                TeamType teamType = (TeamType) (TeamType.VoidClashBoss + wave - 1);
+                TeamType teamType = TeamType.VoidClashBoss + wave - 1;
                 TeamEns team = role.GetTeam(teamType);
                 if (team == null)
                     continue;
@@ -3206,9 +3201,7 @@ namespace ETHotfix
 
         private static void OnDaily(this IceSnowVip self)
         {
-            ThemeConfigCategory themeConfigCategory = self.GetConfig()?.GetCategory2<ThemeConfigCategory>()
-                                                      ?? null;
-            ThemeConfigCategory configCategory = themeConfigCategory;
+            ThemeConfigCategory configCategory = self.GetConfig()?.GetCategory2<ThemeConfigCategory>();
             if (configCategory != null)
             {
                 ThemeConfig config = configCategory.GetConfig(0, 0);
@@ -3310,7 +3303,7 @@ namespace ETHotfix
         public static bool CheckBonusLock(this SpringOutingWish self, int id)
         {
             ThemeConfig config = self.GetCategory().Get(id);
-            return config is SpringOutingWishConfig && (config as SpringOutingWishConfig).HasLock && !BitsHelper.CheckBit(self.SelectBonus, id);
+            return config is SpringOutingWishConfig wishConfig && wishConfig.HasLock && !BitsHelper.CheckBit(self.SelectBonus, id);
         }
 
         public static bool CheckBonusSelect(this SpringOutingWish self, int id)
@@ -3335,9 +3328,8 @@ namespace ETHotfix
             int count = 0;
             foreach (KeyValuePair<int, ThemeConfig> pair in self.GetConfigs())
             {
-                if (pair.Value is SpringOutingWishConfig)
+                if (pair.Value is SpringOutingWishConfig wishConfig)
                 {
-                    SpringOutingWishConfig wishConfig = pair.Value as SpringOutingWishConfig;
                     count += !wishConfig.HasLock && BitsHelper.CheckBit(self.SelectBonus, pair.Key) ? 1 : 0;
                 }
             }
@@ -5157,7 +5149,7 @@ namespace ETHotfix
                     ThemeWelcomeBackSign.LogInFlag.Set(sign, day, true);
                     break;
                 case ThemeWelcomeBackCharged _:
-                    ((ThemeWelcomeBackCharged) theme).SetBonused(0, false);
+                    theme.SetBonused(0, false);
                     break;
                 case ThemeWelcomeBackDaily _:
                     ThemeWelcomeBackDaily.LogInFlag.Set(theme, day, true);
@@ -5270,8 +5262,7 @@ namespace ETHotfix
                         ch.ProgValue = 0;
                         ch.ClearBonused();
                         break;
-                    case ThemeWelcomeBackDaily _:
-                        ThemeWelcomeBackDaily daily = (ThemeWelcomeBackDaily) theme;
+                    case ThemeWelcomeBackDaily daily:
                         daily.BattleChapter = theme.Domain.Profile.BattleChapter;
                         daily.BattleLevel = theme.Domain.Profile.BattleLevel;
                         ThemeWelcomeBackDaily.LogInFlag.Clear(daily, 1);
