@@ -112,12 +112,12 @@ namespace ETHotfix
 
                     break;
                 }
-                case CarnivalDungeon carnavalDungeon:
+                case CarnivalDungeon carnivalDungeon:
                 {
                     // The starting difficulty comes from the role's highest power at the moment
                     // the event starts.
                     int level = CarnivalDungeonPowerConfigCategory.Instance.GetPowerToLevel(self.Domain.MaxPower);
-                    carnavalDungeon.ProgValue = level;
+                    carnivalDungeon.ProgValue = level;
                     break;
                 }
                 case RallyRush rallyRush:
@@ -271,8 +271,8 @@ namespace ETHotfix
                     break;
                 }
 
-                case VoidClashBattle self2:
-                    self2.StartVoidClash();
+                case VoidClashBattle voidClashBattle:
+                    voidClashBattle.StartVoidClash();
                     break;
             }
         }
@@ -303,10 +303,10 @@ namespace ETHotfix
                             // An item with an expiry config is exchanged at its configured rate.
                             // Example: 3 left at ItemNum 20 gives 60 of ItemId. An item without
                             // one is paid out one for one as class 1001.
-                            ExpiredItemConfig config1 = ExpiredItemConfigCategory.Instance.Get(expireItemId);
-                            if (config1 != null)
+                            ExpiredItemConfig expiredItemConfig = ExpiredItemConfigCategory.Instance.Get(expireItemId);
+                            if (expiredItemConfig != null)
                             {
-                                bonus.AddToClass(config1.ItemId, num * config1.ItemNum);
+                                bonus.AddToClass(expiredItemConfig.ItemId, num * expiredItemConfig.ItemNum);
                             }
                             else
                             {
@@ -433,8 +433,8 @@ namespace ETHotfix
                 case MidAutumnStack midAutumnStack:
                     midAutumnStack.ResetDaily();
                     break;
-                case ThemeGroupTask themeStepTask:
-                    themeStepTask.ResetDaily();
+                case ThemeGroupTask themeGroupTask:
+                    themeGroupTask.ResetDaily();
                     break;
                 case CarnivalDungeon carnivalDungeon:
                     // The dungeon resets per step: the last level is kept and the difficulty is
@@ -1233,18 +1233,18 @@ namespace ETHotfix
 
             // Output is paid in 60-second units. Example: 150 seconds at product 4 gives
             // (150/60)*4 = 8. The 30 seconds left over are carried forward.
-            int uint1 = 60;
+            int unit = 60;
             int num;
             // With no production the time still moves forward, so a later config change does not
             // pay backwards for idle time.
             if (product <= 0) //如果没有任何结算，把时间推进，相当于空结算，后续配置变化就不影响
             {
-                num = factory.Balance(uint1, 0, 0, now);
+                num = factory.Balance(unit, 0, 0, now);
             }
             else
             {
-                num = factory.Balance(uint1, uint1, DateMgr.DayTime, now);
-                num = (num / uint1) * product;
+                num = factory.Balance(unit, unit, DateMgr.DayTime, now);
+                num = (num / unit) * product;
             }
 
             if (update)
@@ -1486,8 +1486,8 @@ namespace ETHotfix
                 case MidAutumnStack midAutumnStack:
                     midAutumnStack.ResetDaily();
                     break;
-                case ThemeGroupTask themeStepTask:
-                    themeStepTask.ResetDaily();
+                case ThemeGroupTask themeGroupTask:
+                    themeGroupTask.ResetDaily();
                     break;
                 case YummySynthesis yummySynthesis:
                     yummySynthesis.ResetDaily();
@@ -2757,20 +2757,20 @@ namespace ETHotfix
 
         public static (int, int) GetVoidClashMaxLevel(this VoidClashBattle battle)
         {
-            (int, int) maile = (0, 0);
-            int substep = battle.NewLevel1 + battle.NewLevel2 + battle.NewLevel3;
-            if (substep > battle.MaxLevel)
+            (int, int) maxLevel = (0, 0);
+            int levelSum = battle.NewLevel1 + battle.NewLevel2 + battle.NewLevel3;
+            if (levelSum > battle.MaxLevel)
             {
                 // The sum of three line values is split the same way. Example: 402+301+100 = 803
                 // gives (8, 3).
-                maile = (substep / 100, substep % 100);
+                maxLevel = (levelSum / 100, levelSum % 100);
             }
             else
             {
-                maile = (battle.MaxLevel / 100, battle.MaxLevel % 100);
+                maxLevel = (battle.MaxLevel / 100, battle.MaxLevel % 100);
             }
 
-            return maile;
+            return maxLevel;
         }
 
         public static int GetVoidClashMaxScore(this VoidClashBattle battle)
@@ -2855,9 +2855,9 @@ namespace ETHotfix
             {
                 case 108: return self.JoinTimes;
                 case 109:
-                    int substep = self.NewLevel1 + self.NewLevel2 + self.NewLevel3;
-                    if (self.MaxLevel <= substep)
-                        return substep;
+                    int levelSum = self.NewLevel1 + self.NewLevel2 + self.NewLevel3;
+                    if (self.MaxLevel <= levelSum)
+                        return levelSum;
                     return self.MaxLevel;
             }
 
@@ -2874,28 +2874,28 @@ namespace ETHotfix
 
         public static string CheckVoidClashRule(this TeamEns teamEns, bool isUp)
         {
-            int item = 0;
+            int index = 0;
             if (teamEns.Index == TeamConfig.GetTeam(TeamType.VoidClashBoss).ToString())
             {
-                item = 1;
+                index = 1;
             }
             else if (teamEns.Index == TeamConfig.GetTeam(TeamType.VoidClashBoss2).ToString())
             {
-                item = 2;
+                index = 2;
             }
             else if (teamEns.Index == TeamConfig.GetTeam(TeamType.VoidClashBoss3).ToString())
             {
-                item = 3;
+                index = 3;
             }
 
-            if (item == 0)
+            if (index == 0)
                 return null;
 
             VoidClashBattle battle = teamEns.Domain.GetVoidClash();
             if (battle == null || !battle.IsOpening())
                 return null;
 
-            if (battle.GetVoidClashNewScore(item) > 0)
+            if (battle.GetVoidClashNewScore(index) > 0)
             {
                 if (!isUp)
                     return "VoidClash_Unit";
@@ -2966,10 +2966,10 @@ namespace ETHotfix
             }
         }
         
-        public static bool IsChapterUnlock(this ThemeHeroPlay self, int chpater)
+        public static bool IsChapterUnlock(this ThemeHeroPlay self, int chapter)
         {
             ThemeChapterConfigCategory category = self.GetConfig().GetCategory2<ThemeChapterConfigCategory>();
-            int unlock = category.GetUnlockDelay(chpater);
+            int unlock = category.GetUnlockDelay(chapter);
             if (unlock > 0)
             {
                 // A chapter with an unlock delay opens that many seconds after the event start.
@@ -3019,22 +3019,22 @@ namespace ETHotfix
                 // Days stores the last local day settled. 0 means never, and then no catch-up is
                 // given.
                 int day = DateMgr.Game.GetLocalDay();
-                int monthSpan = day - days;
-                if (monthSpan > 0)
+                int daySpan = day - days;
+                if (daySpan > 0)
                 {
                     self.Days = day;
 
                     //VIP奖励次数
                     if (self.IsVip)
-                        self.VipDrawTimes += 10 * monthSpan;
+                        self.VipDrawTimes += 10 * daySpan;
                     //昨日未抽取结算
                     int add = 20 - self.DailyDrawTimes;
                     if (add > 0)
                         self.LeftDrawTimes = Math.Min(add + self.LeftDrawTimes, 140);
                     //错过天数结算,减去今天
-                    monthSpan--;
-                    if (monthSpan > 0)
-                        self.LeftDrawTimes = Math.Min(self.LeftDrawTimes + monthSpan * 20, 140);
+                    daySpan--;
+                    if (daySpan > 0)
+                        self.LeftDrawTimes = Math.Min(self.LeftDrawTimes + daySpan * 20, 140);
                 }
             }
 
@@ -5072,15 +5072,15 @@ namespace ETHotfix
             // The list holds pairs of slot number (from 1) and pool id.
             for (int i = 0; i < list.Count; i += 2)
             {
-                int no2 = list[i];
+                int slot = list[i];
                 int id = list[i + 1];
-                if (no2 <= 0 || no2 > length)
+                if (slot <= 0 || slot > length)
                     return "Data_Error";
 
-                ThemeGiftCustomPoolConfig config1 = ThemeGiftCustomPoolConfigCategory.Instance.Get(id);
-                if (config1 == null || config1.Type != config.Custom[no2 - 1] ||
-                    player.Level < config1.LevelLimit ||
-                    (config1.UnlockKind != 0 && !player.IsUnlock(config1.UnlockKind)))
+                ThemeGiftCustomPoolConfig poolConfig = ThemeGiftCustomPoolConfigCategory.Instance.Get(id);
+                if (poolConfig == null || poolConfig.Type != config.Custom[slot - 1] ||
+                    player.Level < poolConfig.LevelLimit ||
+                    (poolConfig.UnlockKind != 0 && !player.IsUnlock(poolConfig.UnlockKind)))
                     return "Data_Error";
             }
 
@@ -5321,7 +5321,7 @@ namespace ETHotfix
             List<BonusInfo> result = new List<BonusInfo>(4);
 
             // 玩家等级，上次扫荡到的点位
-            int explorTime = 24 * 60; //扫荡的时间,将扫荡时间提升至24小时
+            int exploreTime = 24 * 60; //扫荡的时间,将扫荡时间提升至24小时
             foreach (var exploreGroup in ExploreConfigCategory.Instance.GetGroups())
             {
                 if (exploreGroup.Disable)
@@ -5335,10 +5335,10 @@ namespace ETHotfix
                     continue;
 
                 int value = config.GetProduct(theme.BattleChapter, theme.BattleLevel);
-                int num = explorTime * value;
+                int num = exploreTime * value;
                 if (num > 0)
                 {
-                    num = explorTime * CalculateExploreProd(theme.Domain, config, value);
+                    num = exploreTime * CalculateExploreProd(theme.Domain, config, value);
                     switch (config.Type)
                     {
                         case 1:
