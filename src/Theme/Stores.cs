@@ -24,7 +24,7 @@ namespace ETModel
         }
 
         /// <summary>
-        /// Empties the whole store. max is no bound: L801 clears with 1 to reset all turned flags.
+        /// Empties the whole store. max is no bound: CarnivalCard.Generate clears with 1 to reset all turned flags.
         /// </summary>
         public void Clear(Theme theme, int max)
         {
