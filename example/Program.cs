@@ -18,9 +18,9 @@ namespace Example
 
             Role role = new Role(1) { Level = 20 };
             int now = DateMgr.Game.Now;
-            ThemeMain festival = new ThemeMain { ID = 1001, StartTime = now - 86400, EndTime = now + 6 * 86400 };
-            ThemeShop shop = new ThemeShop { ID = 1002, StartTime = now - 86400, EndTime = now + 6 * 86400 };
-            ThemeSign sign = new ThemeSign { ID = 1003, StartTime = now - 2 * 86400, EndTime = now + 5 * 86400 };
+            ThemeMain festival = new ThemeMain { ID = 1001, StartTime = now - DateMgr.DayTime, EndTime = now + 6 * DateMgr.DayTime };
+            ThemeShop shop = new ThemeShop { ID = 1002, StartTime = now - DateMgr.DayTime, EndTime = now + 6 * DateMgr.DayTime };
+            ThemeSign sign = new ThemeSign { ID = 1003, StartTime = now - 2 * DateMgr.DayTime, EndTime = now + 5 * DateMgr.DayTime };
             foreach (Theme theme in new Theme[] { festival, shop, sign })
             {
                 role.Themes.Add(theme);

@@ -28,7 +28,7 @@ namespace Themes.Tests
         }
 
         /// <summary>Adds an event that opened a day ago and ends in a week, as the host adds it.</summary>
-        public static T Add<T>(Role role, int id, int start = -86400, int end = 7 * 86400) where T : Theme, new()
+        public static T Add<T>(Role role, int id, int start = -DateMgr.DayTime, int end = 7 * DateMgr.DayTime) where T : Theme, new()
         {
             T theme = new T { ID = id, StartTime = Now + start, EndTime = Now + end };
             role.Themes.Add(theme);

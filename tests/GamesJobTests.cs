@@ -195,7 +195,7 @@ namespace Themes.Tests
         [Fact]
         public void VoidClashStartsItsLinesAndRestoresTheStageTeams()
         {
-            Stages(-86400, 86400, 2 * 86400, 3 * 86400);
+            Stages(-DateMgr.DayTime, DateMgr.DayTime, 2 * DateMgr.DayTime, 3 * DateMgr.DayTime);
             Role role = Fixture.NewRole();
             new Player(role);
             role.Profile.TowerLevel = 30;

@@ -16,7 +16,7 @@ namespace Themes.Tests
         public void Job20_WelcomeBackWindowAndSignMail()
         {
             Role role = Fixture.NewRole(60);
-            role.Figure.LastOfflineTime = Fixture.Now - 10 * 86400;
+            role.Figure.LastOfflineTime = Fixture.Now - 10 * DateMgr.DayTime;
             ThemeWelcomeBackSign sign = Fixture.Add<ThemeWelcomeBackSign>(role, 1);
             Fixture.Add<ThemeWelcomeBack>(role, 2).OnStart();
             sign.OnStart();
@@ -24,11 +24,11 @@ namespace Themes.Tests
             Assert.Null(sign.CheckSignReward(1));
             Assert.Equal("Data_Error", sign.CheckSignReward(2));
 
-            sign.StartupTime -= 86400;
+            sign.StartupTime -= DateMgr.DayTime;
             sign.OnDailyUpdateWelcomeBack();
             Assert.Null(sign.CheckSignReward(2));
 
-            sign.StartupTime -= 9 * 86400;
+            sign.StartupTime -= 9 * DateMgr.DayTime;
             sign.OnDailyUpdateWelcomeBack();
             Mail mail = MailComponentSystem.GetMails(role.Guid).Single();
             Assert.Equal("回归活动", mail.LogFrom);
@@ -109,7 +109,7 @@ namespace Themes.Tests
         public void Job24_TohnoTower()
         {
             Role role = Fixture.NewRole();
-            ThemeTohnoTower tower = Fixture.Add<ThemeTohnoTower>(role, 10, -2 * 86400);
+            ThemeTohnoTower tower = Fixture.Add<ThemeTohnoTower>(role, 10, -2 * DateMgr.DayTime);
             Assert.True(tower.CheckTohnoTowerUnlock(2));
             tower.SetTohnoTowerFlagValue(2, 0b111);
             Assert.Equal(0b111, tower.GetTohnoTowerFlagValue(2));
@@ -124,7 +124,7 @@ namespace Themes.Tests
         public void Job25_BossStages()
         {
             Role role = Fixture.NewRole();
-            ThemeBoss boss = Fixture.Add<ThemeBoss>(role, 11, -2 * 86400);
+            ThemeBoss boss = Fixture.Add<ThemeBoss>(role, 11, -2 * DateMgr.DayTime);
             Assert.Equal(3, boss.GetPassDay());
             Assert.Equal(1, boss.GetPassDay(boss.StartTime));
             boss.BattleBuy = 2;
@@ -152,7 +152,7 @@ namespace Themes.Tests
         {
             Role role = Fixture.NewRole();
             new Player(role) { IsConnected = true };
-            ThemeNewSpringSign sign = Fixture.Add<ThemeNewSpringSign>(role, 14, -2 * 86400);
+            ThemeNewSpringSign sign = Fixture.Add<ThemeNewSpringSign>(role, 14, -2 * DateMgr.DayTime);
             sign.OnStart();
             Assert.Equal(3, sign.Retroactive);
             Assert.True(sign.CheckDailyReward(2));

@@ -8,7 +8,7 @@ namespace Themes.Tests
 {
     public class MiscRuleTests
     {
-        private const int Day = 86400;
+        private const int Day = DateMgr.DayTime;
 
         public MiscRuleTests()
         {
